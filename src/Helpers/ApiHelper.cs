@@ -354,7 +354,7 @@ namespace CynoNo.Helpers
 
 			if (resultXMLDoc != null)
 			{
-				var singleNode = XmlHelper.GetDeserializeObject<LevelNode>(resultXMLDoc.Descendants(XName.Get("node")).ToString());
+				var singleNode = XmlHelper.GetDeserializeObject<LevelNode>(resultXMLDoc.Descendants(XName.Get("node")).FirstOrDefault()?.ToString());
 
 				if (singleNode != null)
 				{
@@ -656,7 +656,7 @@ namespace CynoNo.Helpers
 
 		public static List<LAServerInfo> GetServerInfoList()
 		{
-			var server = "https://notebook.example";
+			var server = ConfigHelper.GetServer();
 			var api_service_URL = "/api/utilities/api_base_urls?";
 			var api_service_URLParams = BaseApi.CreateAuthenticationSignatureForApiMethod("api_base_urls", true);
 			XDocument resultXMLDoc = GetXDocumentByRequest(server + api_service_URL + api_service_URLParams);

@@ -33,7 +33,7 @@ namespace CynoNo.Helpers
         {
             get
             {
-                FileInfo file = new FileInfo(Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", String.Empty));
+                FileInfo file = new FileInfo(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 string path = CheckingHelper.IsNotNull(file.Directory) ? file.Directory.FullName : String.Empty;
                 // Callers append file names directly, so the result always ends in a backslash.
                 if (!path.EndsWith("\\")) return path + "\\";
@@ -340,7 +340,21 @@ namespace CynoNo.Helpers
 
         public static string GetServer()
         {
-            return "https://notebook.example";
+            string result = "https://notebook.example";
+            try
+            {
+                var serverNode = ApiHelper.GetXDocumentByPath(AppConfigPath).Descendants(XName.Get("server")).FirstOrDefault();
+                if (serverNode != null)
+                {
+                    XAttribute attribute = serverNode.Attribute(XName.Get("url"));
+                    if (attribute != null) result = attribute.Value;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.CurrentLog.WriteError(ex);
+            }
+            return result;
         }
 
         public static bool CheckServer(string server)
