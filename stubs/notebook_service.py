@@ -75,6 +75,9 @@ class Store:
     def now(self):
         return int(time.time()) + self.clock_offset
 
+    def timestamp(self):
+        return time.strftime("%Y-%m-%dT%H:%M:%SZ", time.gmtime(self.now()))
+
     # --- users and access -------------------------------------------------------------------
     def find_login(self, login_or_email, secret):
         for user in self.users.values():
@@ -211,7 +214,7 @@ class Store:
         if not entry["can_write"]:
             raise HttpError(403, "no write access")
         entry.update(file=q.get("filename") or entry["file"], content=body, version=entry["version"] + 1,
-                     updated_at=time.strftime("%Y-%m-%dT%H:%M:%SZ", time.gmtime(self.now())))
+                     updated_at=self.timestamp())
         return "<result>" + self.entry_xml(entry) + "</result>"
 
     def add_attachment(self, q, body):
@@ -224,7 +227,7 @@ class Store:
         entry = self.entries[eid] = {
             "eid": eid, "nbid": page["nbid"], "page": page["tree_id"], "file": filename,
             "content_type": mimetypes.guess_type(filename)[0] or "application/octet-stream",
-            "version": 1, "updated_at": time.strftime("%Y-%m-%dT%H:%M:%SZ", time.gmtime(self.now())),
+            "version": 1, "updated_at": self.timestamp(),
             "can_read": True, "can_write": True, "content": body}
         return "<result>" + self.entry_xml(entry) + "</result>"
 
