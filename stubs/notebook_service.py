@@ -149,7 +149,8 @@ class Store:
         return f"<result><regions>{regions}</regions></result>"
 
     def user_access_info(self, q, body):
-        user = self.find_login(q.get("login_or_email", ""), q.get("password", ""))
+        password = parse_qs(body.decode("utf-8"), keep_blank_values=True).get("password", [""])[0]
+        user = self.find_login(q.get("login_or_email", ""), password)
         if user is None:
             raise HttpError(401, "wrong login or password")
         return self.user_xml(user)
@@ -231,10 +232,10 @@ class Store:
             "can_read": True, "can_write": True, "content": body}
         return "<result>" + self.entry_xml(entry) + "</result>"
 
-    GET_METHODS = {"epoch_time", "api_base_urls", "user_access_info", "user_info_via_id", "get_tree_level",
+    GET_METHODS = {"epoch_time", "api_base_urls", "user_info_via_id", "get_tree_level",
                    "get_node", "get_entries_for_page", "attachment_search", "entry_info",
                    "entry_attachment", "entry_thumb"}
-    POST_METHODS = {"update_attachment", "add_attachment"}
+    POST_METHODS = {"user_access_info", "update_attachment", "add_attachment"}
 
     def check_signature(self, q, method, check_expiry):
         expires = q.get("expires", "")

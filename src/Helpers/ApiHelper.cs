@@ -44,9 +44,10 @@ namespace CynoNo.Helpers
 				request.ContentType = @"application/octet-stream";
 				request.ContentLength = bytes.Length;
 
-				Stream writeStream = request.GetRequestStream();
-				writeStream.Write(bytes, 0, bytes.Length);
-				writeStream.Close();
+				using (Stream writeStream = request.GetRequestStream())
+				{
+					writeStream.Write(bytes, 0, bytes.Length);
+				}
 			}
 			else
 			{
@@ -175,6 +176,7 @@ namespace CynoNo.Helpers
 					HttpWebResponse httpResponse = (HttpWebResponse)ex.Response;
 					if (httpResponse.StatusCode == HttpStatusCode.Unauthorized || httpResponse.StatusCode == HttpStatusCode.NotFound)
 					{
+						httpResponse.Close();
 						return null;
 					}
 				}
@@ -224,11 +226,11 @@ namespace CynoNo.Helpers
 				SyncEpochTime(serviceUrl);
 
 				string API_REQUEST = $@"/api/users/user_access_info?" + 
-					$@"login_or_email={Uri.EscapeDataString(userLoginOrEmail)}&" + 
-					$@"password={Uri.EscapeDataString(userPassword)}";
+					$@"login_or_email={Uri.EscapeDataString(userLoginOrEmail)}";
+				byte[] passwordBytes = Encoding.UTF8.GetBytes($@"password={Uri.EscapeDataString(userPassword)}");
 
 				string userAccessInfoURLParams = BaseApi.CreateAuthenticationSignatureForApiMethod("user_access_info", true);
-				XDocument resultXMLDoc = GetXDocumentByRequest(serviceUrl + API_REQUEST + userAccessInfoURLParams);
+				XDocument resultXMLDoc = GetXDocumentByRequest(serviceUrl + API_REQUEST + userAccessInfoURLParams, passwordBytes);
 
 				UserInfo userInfo = null;
 
@@ -277,6 +279,7 @@ namespace CynoNo.Helpers
 					HttpWebResponse httpResponse = (HttpWebResponse)ex.Response;
 					if (httpResponse.StatusCode == HttpStatusCode.Unauthorized || httpResponse.StatusCode == HttpStatusCode.NotFound)
 					{
+						httpResponse.Close();
 						return null;
 					}
 				}
@@ -533,6 +536,7 @@ namespace CynoNo.Helpers
 				if (ex.Status == WebExceptionStatus.ProtocolError && ex.Response is HttpWebResponse &&
 					((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.NotFound)
 				{
+					ex.Response.Close();
 					return new List<ListViewItem>();
 				}
 

@@ -55,10 +55,11 @@ namespace CynoNo.Helpers
         public static string GetShortPath(string path)
         {
             // The native call fills the builder in place. A short form can only be produced for a
-            // path that exists on disk, which is why OfficePath creates the directory first.
+            // path that exists on disk, which is why OfficePath creates the directory first. When
+            // the call fails or the short form does not fit, the path is returned unchanged.
             StringBuilder shortPath = new StringBuilder(MAX_PATH);
-            GetShortPathName(path, shortPath, MAX_PATH);
-            return shortPath.ToString();
+            int length = GetShortPathName(path, shortPath, MAX_PATH);
+            return length > 0 && length < MAX_PATH ? shortPath.ToString() : path;
         }
 
         /// <summary>
@@ -148,12 +149,18 @@ namespace CynoNo.Helpers
         public static void ShowErrorMessage(string message)
         {
             // A new TopMost owner form keeps the box in front of other windows.
-            MessageBox.Show(new Form() { TopMost = true }, message, @"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            using (Form owner = new Form() { TopMost = true })
+            {
+                MessageBox.Show(owner, message, @"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         public static void ShowInfoMessage(string message, string caption = "Info")
         {
-            MessageBox.Show(new Form() { TopMost = true }, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            using (Form owner = new Form() { TopMost = true })
+            {
+                MessageBox.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
         }
 
         public static void ShowInfoMessageBoxCheck(string message, string caption = "Info")

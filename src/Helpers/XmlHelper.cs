@@ -87,7 +87,7 @@ namespace CynoNo.Helpers
         {
             try
             {
-                for (int i = 1; i <= customXMLParts.Count; i++)
+                for (int i = customXMLParts.Count; i >= 1; i--)
                 {
                     dynamic customXMLPart = customXMLParts[i];
                     if (customXMLPart.DocumentElement.BaseName == "FentaVik")
@@ -120,7 +120,7 @@ namespace CynoNo.Helpers
         {
             try
             {
-                for (int i = 1; i <= customXMLParts.Count; i++)
+                for (int i = customXMLParts.Count; i >= 1; i--)
                 {
                     dynamic customXMLPart = customXMLParts[i];
                     if (customXMLPart.DocumentElement.BaseName == "FentaVik")
