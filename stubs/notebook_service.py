@@ -38,6 +38,10 @@ class HttpError(Exception):
         self.text = text
 
 
+def fields(text):
+    return {k: v[0] for k, v in parse_qs(text, keep_blank_values=True).items()}
+
+
 def xml_text(value):
     if isinstance(value, bool):
         return "true" if value else "false"
@@ -149,8 +153,7 @@ class Store:
         return f"<result><regions>{regions}</regions></result>"
 
     def user_access_info(self, q, body):
-        password = parse_qs(body.decode("utf-8"), keep_blank_values=True).get("password", [""])[0]
-        user = self.find_login(q.get("login_or_email", ""), password)
+        user = self.find_login(q.get("login_or_email", ""), fields(body.decode("utf-8")).get("password", ""))
         if user is None:
             raise HttpError(401, "wrong login or password")
         return self.user_xml(user)
@@ -273,7 +276,7 @@ class Handler(BaseHTTPRequestHandler):
 
     def handle_request(self, body):
         url = urlsplit(self.path)
-        q = {k: v[0] for k, v in parse_qs(url.query, keep_blank_values=True).items()}
+        q = fields(url.query)
         store = self.store
         try:
             if url.path == "/":
@@ -303,7 +306,7 @@ class Handler(BaseHTTPRequestHandler):
                     "<p>Login or e-mail <input name='login'></p><p>Password <input name='password' type='password'></p>"
                     "<p><input type='submit' value='Sign in'></p></form></body></html>") % html.escape(query, True)
             return self.send(200, page, "text/html; charset=utf-8")
-        form = {k: v[0] for k, v in parse_qs(body.decode("utf-8"), keep_blank_values=True).items()}
+        form = fields(body.decode("utf-8"))
         with self.store.lock:
             user = self.store.find_login(form.get("login", ""), form.get("password", ""))
             if user is None:
