@@ -27,7 +27,7 @@ namespace CynoNo.Helpers
         {
             // The result packs horizontal spacing in the low word and vertical spacing in the high
             // word.
-            int retVal = (int)(uint)SendMessage(listview.Handle, LVM_GETITEMSPACING, IntPtr.Zero, IntPtr.Zero);
+            int retVal = SendMessage(listview.Handle, LVM_GETITEMSPACING, IntPtr.Zero, IntPtr.Zero);
             return new Size(retVal & 0xFFFF, retVal >> 16);
         }
 

@@ -38,7 +38,7 @@ namespace CynoNo.Helpers
         public static Icon GetHighResolutionIconForExtension(string extension, IconSize iconSize)
         {
             // The IconSize value is passed as an int to select the image list size.
-            var hi = (IntPtr)Shell32.GetIcon(Shell32.GetIconIndex(extension), (int)iconSize);
+            var hi = Shell32.GetIcon(Shell32.GetIconIndex(extension), (int)iconSize);
 
             // Same clone-then-destroy order as above, so the returned icon outlives the released
             // handle.
@@ -52,12 +52,12 @@ namespace CynoNo.Helpers
 
         public static int GetDefaultIconWidth()
         {
-            return User32.GetSystemMetrics(11);
+            return User32.GetSystemMetrics(User32.SM_CXICON);
         }
 
         public static int GetDefaultIconSpacing()
         {
-            return User32.GetSystemMetrics(38);
+            return User32.GetSystemMetrics(User32.SM_CXICONSPACING);
         }
     }
 }

@@ -149,7 +149,7 @@ namespace CynoNo.Helpers
 
                 // The text is encoded as UTF-8 before parsing, so an encoding named in the XML
                 // declaration is not used to produce these bytes.
-                ti = (T)xmlSerializer.Deserialize((Stream)new MemoryStream(Encoding.UTF8.GetBytes(xmlStr)));
+                ti = (T)xmlSerializer.Deserialize(new MemoryStream(Encoding.UTF8.GetBytes(xmlStr)));
                
             }
             catch (Exception ex)
