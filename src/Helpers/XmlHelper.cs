@@ -44,7 +44,7 @@ namespace CynoNo.Helpers
                     dynamic customXMLPart = customXMLParts[i];
                     // Parts are matched only by the local name of their root element, so any
                     // namespace on FentaVik is ignored.
-                    if (customXMLPart.DocumentElement.BaseName == "FentaVik")
+                    if (customXMLPart.DocumentElement.BaseName == ConfigHelper.CustomXmlNodeName)
                     {
                         fentaVikElement = customXMLPart;
                         XmlSerializer xmlSerializer = new XmlSerializer(typeof(FentaVik));
@@ -90,7 +90,7 @@ namespace CynoNo.Helpers
                 for (int i = customXMLParts.Count; i >= 1; i--)
                 {
                     dynamic customXMLPart = customXMLParts[i];
-                    if (customXMLPart.DocumentElement.BaseName == "FentaVik")
+                    if (customXMLPart.DocumentElement.BaseName == ConfigHelper.CustomXmlNodeName)
                     {
                         // Every existing FentaVik part is removed before the new one is added, so
                         // the document keeps a single record.
@@ -123,7 +123,7 @@ namespace CynoNo.Helpers
                 for (int i = customXMLParts.Count; i >= 1; i--)
                 {
                     dynamic customXMLPart = customXMLParts[i];
-                    if (customXMLPart.DocumentElement.BaseName == "FentaVik")
+                    if (customXMLPart.DocumentElement.BaseName == ConfigHelper.CustomXmlNodeName)
                     {
                         customXMLPart.Delete();
                     }
