@@ -341,7 +341,7 @@ namespace CynoNo.Helpers
 		{
 			LevelNode returnValue = null;
 
-			string get_entriesForPage_URLParams = 
+			string get_node_URLParams = 
 				BaseApi.CreateAuthenticationSignatureForApiMethod("get_node", true);
 
 			string API_REQUEST = $@"/api/tree_tools/get_node?" +
@@ -353,7 +353,7 @@ namespace CynoNo.Helpers
 				API_REQUEST += $@"&nbid={Uri.EscapeDataString(nbid)}";
 			}
 
-			XDocument resultXMLDoc = GetXDocumentByRequest(ConfigHelper.GetServer() + API_REQUEST + get_entriesForPage_URLParams);
+			XDocument resultXMLDoc = GetXDocumentByRequest(ConfigHelper.GetServer() + API_REQUEST + get_node_URLParams);
 
 			if (resultXMLDoc != null)
 			{

@@ -44,8 +44,8 @@ namespace CynoNo.Helpers
             };
             config.AddTarget("errorFile", fileTarget);
 
-            var rule3 = new LoggingRule("*", LogLevel.Error, fileTarget);
-            config.LoggingRules.Add(rule3);
+            var errorRule = new LoggingRule("*", LogLevel.Error, fileTarget);
+            config.LoggingRules.Add(errorRule);
 
             LogManager.Configuration = config;
         }
@@ -68,9 +68,9 @@ namespace CynoNo.Helpers
 
                 // Common network failures are shown as a single friendly connection message
                 // instead of the raw exception text.
-                if (ex is WebException exx)
+                if (ex is WebException webException)
                 {
-                    switch (exx.Status)
+                    switch (webException.Status)
                     {
                         case WebExceptionStatus.NameResolutionFailure:
                         case WebExceptionStatus.ConnectFailure:
