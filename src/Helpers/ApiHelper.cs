@@ -17,7 +17,7 @@ namespace CynoNo.Helpers
 {
 	public static class ApiHelper
 	{
-		private static void CopyStream(Stream input, ref MemoryStream output)
+		private static void CopyStream(Stream input, MemoryStream output)
 		{
 			byte[] buffer = new byte[ConfigHelper.MemoryBufferMbCount * 1024 * 1024];
 			int len;
@@ -65,7 +65,7 @@ namespace CynoNo.Helpers
 				responseStream = response.GetResponseStream();
 				if (responseStream != null)
 				{
-					CopyStream(responseStream, ref result);
+					CopyStream(responseStream, result);
 					result.Position = 0;
 				}
 

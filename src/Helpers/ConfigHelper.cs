@@ -14,9 +14,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Xml.Linq;
-using CynoNo.Domain;
 using CynoNo.Domain.Config;
-using WindowsForms = System.Windows.Forms;
 namespace CynoNo.Helpers
 {
     public static class ConfigHelper

@@ -3,8 +3,6 @@ namespace CynoNo.Domain.Office
     using CynoNo.Domain.Xml;
     using CynoNo.Helpers;
     using System;
-    using System.Net.Http;
-    using System.Net.Http.Headers;
 
     /// <summary>
     /// Holds the signed-in user and the session flags for the current save, open or close
