@@ -9,7 +9,7 @@ namespace CynoNo.Domain.Xml
     public class Notebook
     {
         /// <summary>
-        /// Note book Id
+        /// Notebook Id
         /// </summary>
         public string Id { get; set; }
 
@@ -24,7 +24,7 @@ namespace CynoNo.Domain.Xml
         public string Name { get; set; }
 
         /// <summary>
-        /// Diplay Notebook name
+        /// Display Notebook name
         /// </summary>
         /// <returns></returns>
         public override string ToString()
